@@ -1,0 +1,184 @@
+#region Namespaces
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.IO;
+
+using System.Management;
+using System.Configuration.Install;
+#endregion
+
+namespace DalnoRa
+{
+    /// <summary>
+    /// Static helpers for the link's registry key under HKLM\Software\Autodesk\Revit, plus
+    /// conversion of an install-path table into InstallMap entries.
+    /// </summary>
+    public class RegistryInfo
+    {
+        static List<string> m_revitStructureStrings = null;
+
+        /// <summary>
+        /// Creates any missing key along the path, then sets one string value. Any exception, such
+        /// as lacking write access to HKLM, gives false.
+        /// </summary>
+        public static bool AddValueToNorbeviaLinkKey(string key, string value)
+        {
+            try
+            {
+                Microsoft.Win32.RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true)
+                                                                           .CreateSubKey("Autodesk")
+                                                                           .CreateSubKey("Revit")
+                                                                           .CreateSubKey("Norbevia Link 2021");
+                rKey.SetValue(key, value);
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Grants the current user write and delete rights on the Revit key, then deletes the link
+        /// subkey. DeleteSubKey throws if the subkey is absent or has children, and any exception
+        /// gives false.
+        /// </summary>
+        public static bool DeleteNorbeviaLinkRegKey()
+        {
+            Microsoft.Win32.RegistryKey rKey = null;
+            System.Security.AccessControl.RegistrySecurity rSecurity = null;
+            string userAccount = null;
+            System.Security.AccessControl.RegistryAccessRule rules = null;
+            try
+            {
+                rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true)
+                                                            .OpenSubKey("Autodesk", true)
+                                                            .OpenSubKey("Revit", true);
+                userAccount = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
+                rSecurity = new System.Security.AccessControl.RegistrySecurity();
+                rules = new System.Security.AccessControl.RegistryAccessRule(userAccount,
+                    System.Security.AccessControl.RegistryRights.WriteKey | System.Security.AccessControl.RegistryRights.ReadKey |
+                    System.Security.AccessControl.RegistryRights.CreateSubKey | System.Security.AccessControl.RegistryRights.EnumerateSubKeys |
+                    System.Security.AccessControl.RegistryRights.Notify | System.Security.AccessControl.RegistryRights.Delete |
+                    System.Security.AccessControl.RegistryRights.ReadPermissions, System.Security.AccessControl.InheritanceFlags.ContainerInherit,
+                    System.Security.AccessControl.PropagationFlags.None, System.Security.AccessControl.AccessControlType.Allow);
+                rSecurity.AddAccessRule(rules);
+                // Applied before the delete so this user is permitted to remove the subkey.
+                rKey.SetAccessControl(rSecurity);
+                rKey.DeleteSubKey("Norbevia Link 2021");
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Returns the data of every value whose name starts with "InstalledVersion" (e.g.
+        /// InstalledVersion1), in GetValueNames order. A missing or unopenable key gives null; no
+        /// matching values give an empty list. The keys are opened writable, so write access is
+        /// needed even for reading.
+        /// </summary>
+        public static System.Collections.ArrayList GetInstalledVersionName()
+        {
+            Microsoft.Win32.RegistryKey mlKey = null;
+            string[] mlValues = null;
+            string buffer = null;
+            System.Collections.ArrayList versionArr = null;
+
+            try
+            {
+                versionArr = new System.Collections.ArrayList();
+                mlKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true)
+                                                                .OpenSubKey("Autodesk", true)
+                                                                .OpenSubKey("Revit", true)
+                                                                .OpenSubKey("Norbevia Link 2021", true);
+                mlValues = mlKey.GetValueNames();
+
+                for (int i = 0; i < mlValues.Length; ++i)
+                {
+                    buffer = (string)mlValues.GetValue(i);
+                    if (buffer.StartsWith("InstalledVersion"))
+                        versionArr.Add(mlKey.GetValue(buffer));
+                }
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+
+            return versionArr;
+        }
+
+        /// <summary>
+        /// One InstallMap per table entry, all preselected. Order follows Hashtable enumeration,
+        /// not insertion order.
+        /// </summary>
+        public static List<InstallMap> CreateInstallMapList(Hashtable installPath)
+        {
+            List<InstallMap> vCastList = new List<InstallMap>();
+            string[] keyNames = new string[installPath.Count];
+            installPath.Keys.CopyTo(keyNames, 0);
+
+            for (int i = 0; i < keyNames.Length; ++i)
+            {
+                var productName = (string)keyNames.GetValue(i);
+                string path = (string)installPath[productName];
+                InstallMap ivCast = new InstallMap();
+                ivCast.IsSelected = true;
+                ivCast.Location = path;
+                ivCast.ProductName = productName;
+                vCastList.Add(ivCast);
+            }
+
+            return vCastList;
+        }
+
+        /// <summary>
+        /// Opens the registry view that matches the OS bitness, so a 32-bit process on 64-bit
+        /// Windows still reads the 64-bit hive. A missing key or value fails on the null and is
+        /// reported as one generic exception.
+        /// </summary>
+        public static string GetParaFromNorbeviaLinkRegKey(string paraName)
+        {
+            bool is64BitOS = System.Environment.Is64BitOperatingSystem;
+            Microsoft.Win32.RegistryKey rkl;
+            Microsoft.Win32.RegistryKey rkllocal;
+            string Value = null;
+            string keyPath = @"SOFTWARE\Autodesk\Revit\" + "Norbevia Link 2021";
+
+            try
+            {
+                if (is64BitOS == true)
+                {
+                    rkl = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
+                    rkllocal = rkl.OpenSubKey(keyPath);
+                    Value = rkllocal.GetValue(paraName).ToString();
+                }
+                else
+                {
+                    rkl = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+                    rkllocal = rkl.OpenSubKey(keyPath);
+                    Value = rkllocal.GetValue(paraName).ToString();
+                }
+            }
+            catch (Exception e)
+            {
+                throw new Exception("Can not find parameter in Norbevia Link Key in registry");
+            }
+
+            return Value;
+        }
+        /// <summary>
+        /// Keeps the text before the first comma or dot: "2021.1.0" gives "2021", and "" gives "".
+        /// Concatenating with null yields a string, but a null argument throws.
+        /// </summary>
+        public static string GetMajorVersion(string number)
+        {
+            var numbers = number.Split(new char[] { ',', '.' });
+            return null + numbers[0];
+        }
+    }
+}
