@@ -172,6 +172,48 @@ namespace DalnoRa
             return Value;
         }
         /// <summary>
+        /// Product name to install folder of each installed Revit 2021 product, read from the
+        /// Uninstall key through the same registry view as GetParaFromNorbeviaLinkRegKey. Empty,
+        /// never null, when the key or such products are missing.
+        /// </summary>
+        public static Hashtable GetInstallPath()
+        {
+            Hashtable installPath = new Hashtable();
+            Microsoft.Win32.RegistryView view = System.Environment.Is64BitOperatingSystem ?
+                Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32;
+            Microsoft.Win32.RegistryKey rkl = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, view);
+            Microsoft.Win32.RegistryKey uninstallKey = rkl.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
+            if (uninstallKey == null)
+                return installPath;
+
+            foreach (string subKeyName in uninstallKey.GetSubKeyNames())
+            {
+                Microsoft.Win32.RegistryKey productKey = uninstallKey.OpenSubKey(subKeyName);
+                string displayName = productKey.GetValue("DisplayName") as string;
+                string location = productKey.GetValue("InstallLocation") as string;
+                if (displayName != null && displayName.StartsWith("Autodesk Revit") && displayName.Contains("2021") && location != null)
+                    installPath[displayName] = location;
+            }
+            return installPath;
+        }
+
+        /// <summary>
+        /// The UAC VirtualStore copy of a folder, when it exists. A null path gives an empty list.
+        /// </summary>
+        public static List<string> GetVirtualPaths(string path)
+        {
+            List<string> virtualPaths = new List<string>();
+            if (path == null)
+                return virtualPaths;
+
+            string virtualPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData),
+                "VirtualStore", path.Substring(Path.GetPathRoot(path).Length));
+            if (Directory.Exists(virtualPath))
+                virtualPaths.Add(virtualPath);
+            return virtualPaths;
+        }
+
+        /// <summary>
         /// Keeps the text before the first comma or dot: "2021.1.0" gives "2021", and "" gives "".
         /// Concatenating with null yields a string, but a null argument throws.
         /// </summary>
