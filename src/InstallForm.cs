@@ -158,8 +158,6 @@ namespace DalnoRa
                                                         ProductNameColumn,
                                                         LocationColumn});
 
-            VersionSelectDataGridView.DataSource = installMapListSource;
-
             IsSelectedColumn.HeaderText = "";
             IsSelectedColumn.DataPropertyName = "IsSelected";
             IsSelectedColumn.Name = "IsSelectedColumn";
@@ -179,6 +177,8 @@ namespace DalnoRa
             LocationColumn.Width = VersionSelectDataGridView.Width / 2;
             LocationColumn.ReadOnly = true;
 
+            // Set last, once every column has its DataPropertyName, so the columns bind.
+            VersionSelectDataGridView.DataSource = installMapListSource;
         }
 
         /// <summary>
@@ -751,9 +751,8 @@ namespace DalnoRa
         void CountrySeleceComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             var selectedCountry = (CountryInfo)CountrySeleceComboBox.SelectedItem;
-            // The licence file is the same for every country. The selected country does not change
-            // it.
-            m_EULAFileName = "license.rtf";
+            // The licence page shows the selected country's licence file.
+            m_EULAFileName = selectedCountry.LanguageFile;
         }
 
         private
