@@ -31,6 +31,22 @@ namespace DalnoRa.Tests
             }
         }
 
+        /// <summary>
+        /// Lays the package's files from setup/ in a new folder under the names the code opens, and
+        /// writes InstallLocation and InstallerLanguage, as the installer does before the custom action.
+        /// </summary>
+        public static string LayPayload()
+        {
+            string setup = Path.GetFullPath(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "../../../../setup"));
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(folder);
+            foreach (string file in Directory.GetFiles(setup, "*", SearchOption.AllDirectories))
+                File.Copy(file, folder + file.Substring(setup.Length + 1).Replace('/', '\\'));
+            RegistryInfo.AddValueToNorbeviaLinkKey("InstallLocation", folder);
+            RegistryInfo.AddValueToNorbeviaLinkKey("InstallerLanguage", "1033");
+            return folder;
+        }
+
         public static object LinkValue(string name)
         {
             using (var key = Registry.LocalMachine.OpenSubKey(LinkKey))
