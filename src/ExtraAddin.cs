@@ -61,8 +61,8 @@ namespace DalnoRa
 
         /// <summary>
         /// Always replaces the existing manifest and creates its folder if needed. Every entry is
-        /// written as Type Command with the same VendorId. Exceptions from the writer propagate to
-        /// the caller.
+        /// written as Type Command with the same VendorId, its values escaped for XML. Exceptions from
+        /// the writer propagate to the caller.
         /// </summary>
         public bool WriteAddin()
         {
@@ -85,11 +85,11 @@ namespace DalnoRa
             {
                 Command command = m_commandArray[i];
                 sw.WriteLine("<AddIn Type=\"Command\">");
-                sw.WriteLine("<Assembly>{0}</Assembly>", command.m_assemblyName);
-                sw.WriteLine("<ClientId>{0}</ClientId>", command.m_guid);
-                sw.WriteLine("<FullClassName>{0}</FullClassName>", command.m_fullClassname);
-                sw.WriteLine("<Text>{0}</Text>", command.m_name);
-                sw.WriteLine("<Description>{0}</Description>", command.m_description);
+                sw.WriteLine("<Assembly>{0}</Assembly>", System.Security.SecurityElement.Escape(command.m_assemblyName));
+                sw.WriteLine("<ClientId>{0}</ClientId>", System.Security.SecurityElement.Escape(command.m_guid));
+                sw.WriteLine("<FullClassName>{0}</FullClassName>", System.Security.SecurityElement.Escape(command.m_fullClassname));
+                sw.WriteLine("<Text>{0}</Text>", System.Security.SecurityElement.Escape(command.m_name));
+                sw.WriteLine("<Description>{0}</Description>", System.Security.SecurityElement.Escape(command.m_description));
                 sw.WriteLine("<VendorId>Norbevia IT</VendorId>");
                 sw.WriteLine("</AddIn>");
             }
