@@ -26,7 +26,7 @@ namespace DalnoRa
         {
             try
             {
-                Microsoft.Win32.RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true)
+                Microsoft.Win32.RegistryKey rKey = OpenLocalMachine().OpenSubKey("Software", true)
                                                                            .CreateSubKey("Autodesk")
                                                                            .CreateSubKey("Revit")
                                                                            .CreateSubKey("Norbevia Link 2021");
@@ -52,11 +52,11 @@ namespace DalnoRa
             System.Security.AccessControl.RegistryAccessRule rules = null;
             try
             {
-                rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true)
+                rKey = OpenLocalMachine().OpenSubKey("Software", true)
                                                             .OpenSubKey("Autodesk", true)
                                                             .OpenSubKey("Revit", true);
                 userAccount = System.Environment.UserDomainName + "\\" + System.Environment.UserName;
-                rSecurity = new System.Security.AccessControl.RegistrySecurity();
+                rSecurity = rKey.GetAccessControl();
                 rules = new System.Security.AccessControl.RegistryAccessRule(userAccount,
                     System.Security.AccessControl.RegistryRights.WriteKey | System.Security.AccessControl.RegistryRights.ReadKey |
                     System.Security.AccessControl.RegistryRights.CreateSubKey | System.Security.AccessControl.RegistryRights.EnumerateSubKeys |
@@ -91,7 +91,7 @@ namespace DalnoRa
             try
             {
                 versionArr = new System.Collections.ArrayList();
-                mlKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software", true)
+                mlKey = OpenLocalMachine().OpenSubKey("Software", true)
                                                                 .OpenSubKey("Autodesk", true)
                                                                 .OpenSubKey("Revit", true)
                                                                 .OpenSubKey("Norbevia Link 2021", true);
@@ -179,10 +179,7 @@ namespace DalnoRa
         public static Hashtable GetInstallPath()
         {
             Hashtable installPath = new Hashtable();
-            Microsoft.Win32.RegistryView view = System.Environment.Is64BitOperatingSystem ?
-                Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32;
-            Microsoft.Win32.RegistryKey rkl = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, view);
-            Microsoft.Win32.RegistryKey uninstallKey = rkl.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
+            Microsoft.Win32.RegistryKey uninstallKey = OpenLocalMachine().OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall");
             if (uninstallKey == null)
                 return installPath;
 
@@ -195,6 +192,16 @@ namespace DalnoRa
                     installPath[displayName] = location;
             }
             return installPath;
+        }
+
+        /// <summary>
+        /// HKLM in the view that matches the OS bitness, the one GetParaFromNorbeviaLinkRegKey reads,
+        /// so that a 32-bit process writes and deletes the link's values where they are read.
+        /// </summary>
+        static Microsoft.Win32.RegistryKey OpenLocalMachine()
+        {
+            return Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ?
+                Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
         }
 
         /// <summary>
