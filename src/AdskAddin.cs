@@ -283,7 +283,7 @@ namespace DalnoRa
             RemoveCommandIfSameClassNameExists(ecClassname);
 
             //  just overwrite last entry in filled queue
-            if (100 == m_cmdList.Count && m_ECCount >= m_cmdList.Count)
+            if (100 == m_cmdList.Count)
             {
                 // Full list: the last entry is replaced and the count stays unchanged.
                 m_cmdList.RemoveAt(99);

@@ -204,10 +204,11 @@ namespace DalnoRa
         {
             string line;
             var state = State.Unknown;
+            System.IO.StreamReader file = null;
 
             try
             {
-                System.IO.StreamReader file = new System.IO.StreamReader(filename);
+                file = new System.IO.StreamReader(filename);
 
                 RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
                 // Bracket detection ignores case, but the caption compare below is ordinal and
@@ -257,6 +258,11 @@ namespace DalnoRa
                 // malformed or a number is bad. The defaults are appended to any entries already
                 // read.
                 ReadFileErrorHanle(CountryInfoList, LanguageInfoList);
+            }
+            finally
+            {
+                if (null != file)
+                    file.Close();
             }
         }
 
