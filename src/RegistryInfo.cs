@@ -99,7 +99,7 @@ namespace DalnoRa
 
                 for (int i = 0; i < mlValues.Length; ++i)
                 {
-                    buffer = (string)mlValues.GetValue(i);
+                    buffer = mlValues[i];
                     if (buffer.StartsWith("InstalledVersion"))
                         versionArr.Add(mlKey.GetValue(buffer));
                 }
@@ -118,22 +118,22 @@ namespace DalnoRa
         /// </summary>
         public static List<InstallMap> CreateInstallMapList(Hashtable installPath)
         {
-            List<InstallMap> vCastList = new List<InstallMap>();
+            List<InstallMap> installMapList = new List<InstallMap>();
             string[] keyNames = new string[installPath.Count];
             installPath.Keys.CopyTo(keyNames, 0);
 
             for (int i = 0; i < keyNames.Length; ++i)
             {
-                var productName = (string)keyNames.GetValue(i);
+                var productName = keyNames[i];
                 string path = (string)installPath[productName];
-                InstallMap ivCast = new InstallMap();
-                ivCast.IsSelected = true;
-                ivCast.Location = path;
-                ivCast.ProductName = productName;
-                vCastList.Add(ivCast);
+                InstallMap installMap = new InstallMap();
+                installMap.IsSelected = true;
+                installMap.Location = path;
+                installMap.ProductName = productName;
+                installMapList.Add(installMap);
             }
 
-            return vCastList;
+            return installMapList;
         }
 
         /// <summary>
@@ -222,12 +222,12 @@ namespace DalnoRa
 
         /// <summary>
         /// Keeps the text before the first comma or dot: "2021.1.0" gives "2021", and "" gives "".
-        /// Concatenating with null yields a string, but a null argument throws.
+        /// A null argument throws.
         /// </summary>
         public static string GetMajorVersion(string number)
         {
             var numbers = number.Split(new char[] { ',', '.' });
-            return null + numbers[0];
+            return numbers[0];
         }
     }
 }
