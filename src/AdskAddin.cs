@@ -22,13 +22,11 @@ namespace DalnoRa
         public override bool Equals(object o)
         {
             ExtCommand c = o as ExtCommand;
-            string[] p = param;
-            if (null != p && null != c)
+            if (null != param && null != c)
             {
-                string[] p2 = c.param;
-                if (null != p2)
+                if (null != c.param)
                 {
-                    return (0 == string.Compare(p[1], p2[1])
+                    return (0 == string.Compare(param[1], c.param[1])
                       && 0 == string.Compare(param[2], c.param[2]));
                 }
             }
@@ -43,7 +41,6 @@ namespace DalnoRa
         {
             get
             {
-                string[] param = this.param;
                 for (int i = 0; i < param.Length; ++i)
                 {
                     if (null != param[i])
@@ -123,12 +120,10 @@ namespace DalnoRa
                 return null;
 
             m_cmdList = new List<ExtCommand>();
-            int rc;
-            rc = Module1.GetPrivateProfileInt(m_ecSectionName, m_ecCount, 0, m_pathName);
-            m_ECCount = rc;
+            m_ECCount = Module1.GetPrivateProfileInt(m_ecSectionName, m_ecCount, 0, m_pathName);
             // A negative count is treated as zero. The count is later used as the insert position
             // for new entries.
-            if (rc < 0) m_ECCount = 0;
+            if (m_ECCount < 0) m_ECCount = 0;
 
             try
             {
@@ -143,7 +138,7 @@ namespace DalnoRa
                         int nSize = 250;
                         StringBuilder sb = new StringBuilder(nSize);
 
-                        Module1.GetPrivateProfileString(m_ecSectionName, paraKey, "", sb, 250, m_pathName);
+                        Module1.GetPrivateProfileString(m_ecSectionName, paraKey, "", sb, nSize, m_pathName);
 
                         if ("" != sb.ToString())
                         {
@@ -257,7 +252,7 @@ namespace DalnoRa
             if (!cmds.AddCommand(ecName, ecClassname, ecAssembly, ecDescription))
                 return false;
 
-            return cmds.Write() ? true : false;
+            return cmds.Write();
         }
 
         /// <summary>
@@ -278,7 +273,7 @@ namespace DalnoRa
             newCmd.param[0] = ecName;
             newCmd.param[1] = ecClassname;
             newCmd.param[2] = ecAssembly;
-            newCmd.param[3] = ecDescription;;
+            newCmd.param[3] = ecDescription;
 
             RemoveCommandIfSameClassNameExists(ecClassname);
 
@@ -317,7 +312,7 @@ namespace DalnoRa
             if (!cmds.RemoveCommand(ecName, ecClassname, ecAssembly))
                 return false;
 
-            return cmds.Write() ? true : false;
+            return cmds.Write();
         }
 
         /// <summary>
@@ -348,9 +343,8 @@ namespace DalnoRa
                 {
                     int index = m_cmdList.IndexOf(cmd);
 
-                    int ecNum = m_ECCount;
-                    if (index < ecNum)
-                        m_ECCount = ecNum - 1;
+                    if (index < m_ECCount)
+                        --m_ECCount;
 
                     m_cmdList.Remove(cmd);
                 }
@@ -370,9 +364,8 @@ namespace DalnoRa
                 {
                     m_cmdList.RemoveAt(i);
 
-                    int ecNum = m_ECCount;
-                    if (i < ecNum)
-                        m_ECCount = ecNum - 1;
+                    if (i < m_ECCount)
+                        --m_ECCount;
 
                     result = true;
                     // Rechecks the same index, because RemoveAt shifted the next entry into it.
@@ -392,7 +385,7 @@ namespace DalnoRa
             int nSize = 250;
             StringBuilder sb = new StringBuilder(nSize);
 
-            Module1.GetPrivateProfileString(section, key, "", sb, 250, fileName);
+            Module1.GetPrivateProfileString(section, key, "", sb, nSize, fileName);
 
             if ("" == sb.ToString())
                 return null;
@@ -406,8 +399,7 @@ namespace DalnoRa
         public static int GetIntegralFromIni(string section, string key,
                                      string fileName)
         {
-            int nRet = Module1.GetPrivateProfileInt(section, key, 0, fileName);
-            return nRet;
+            return Module1.GetPrivateProfileInt(section, key, 0, fileName);
         }
 
         #region IDisposable Interface Implementation
