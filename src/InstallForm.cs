@@ -113,9 +113,9 @@ namespace DalnoRa
         /// component dispose
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
@@ -210,7 +210,6 @@ namespace DalnoRa
             {
                 file = new System.IO.StreamReader(filename);
 
-                RegexOptions options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
                 // Bracket detection ignores case, but the caption compare below is ordinal and
                 // case-sensitive, so only "[Country]" and "[Language]" switch sections.
                 Regex RE_Caption = new Regex(@"^\s*\[(?<caption>.*)\]", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -332,8 +331,6 @@ namespace DalnoRa
         {
             string strInstallInfoFile;
             int iFindfileIndex = 0;
-
-            iFindfileIndex = 0;
 
             strInstallInfoFile = m_NorbeviaLinkInstallPath + "NorbeviaLinkInstall.ini";
             GetCountryLanguageList(m_pCountryInfoList, m_pLanguageInfoList, strInstallInfoFile);
@@ -686,10 +683,8 @@ namespace DalnoRa
             this.LanguageSelectLabel.Visible = false;
             this.LanguageSelectComboBox.Visible = false;
 
-            var pLocation = new System.Drawing.Point(53, 129);
-            this.CountrySelectLabel.Location = pLocation;
-            pLocation = new System.Drawing.Point(152, 126);
-            this.CountrySeleceComboBox.Location = pLocation;
+            this.CountrySelectLabel.Location = new System.Drawing.Point(53, 129);
+            this.CountrySeleceComboBox.Location = new System.Drawing.Point(152, 126);
             this.CountrySelectSubCap.Text = m_NorbeviaLinkResource.GetString("CountrySelectSubCapOneLanguage");
             this.CountrySeleceComboBox.Enabled = false;
 
@@ -739,12 +734,11 @@ namespace DalnoRa
             /// check event 처리
             /// IsSelected가 true인 Row가 하나라도 있으며, Next 버튼을 활성화.
 
-            var IsSelected = true;
             // Next is enabled only while at least one version row is selected.
             for (int i = 0; installMapListSource.Count > i; i++)
             {
                 var installMap = installMapListSource[i];
-                if (IsSelected == installMap.IsSelected)
+                if (installMap.IsSelected)
                 {
                     NextButtonVersion.Enabled = true;
                     return;
