@@ -246,7 +246,7 @@ namespace DalnoRa
         }
 
         /// <summary>
-        /// COmmit
+        /// Commit
         /// </summary>
         /// <param name="savedState"></param>
         public override void Commit(IDictionary savedState)
@@ -277,7 +277,7 @@ namespace DalnoRa
         /// the contents of this method with the code editor.
         /// </summary>
         private void InitializeComponent() {
-            this.BeforeRollback += new System.Configuration.Install.InstallEventHandler(this.BeforeRollback1);
+            this.BeforeRollback += new System.Configuration.Install.InstallEventHandler(this.DalnoRa1_BeforeRollback);
         }
         #endregion
 
@@ -285,7 +285,7 @@ namespace DalnoRa
         /// Registered in InitializeComponent. Sets m_cancelled before closing so that, if Install
         /// is still inside Application.Run, it throws InstallCancelled when Run returns.
         /// </summary>
-        private void BeforeRollback1(object sender, InstallEventArgs e)
+        private void DalnoRa1_BeforeRollback(object sender, InstallEventArgs e)
         {
             // cancel form
             // roll back
